@@ -1,0 +1,57 @@
+using System;
+
+namespace lorneDex
+{
+    public class ClientObj
+    {
+        public string nickname { get; set; }
+        public long id { get; set; }
+        public int selected { get; set; }
+
+        public ClientObj() { }
+        public ClientObj(string name, long recId, Boolean sel)
+        {
+            nickname = name;
+            id = recId;
+            // Flag is stored as 1 or 0 rather than a bool.
+            selected = sel ? 1 : 0;
+        }
+
+        public override string ToString() { return nickname; }
+
+        public override bool Equals(System.Object obj)
+        {
+            // Check for null values and compare run-time types.
+            if (obj == null)
+                return false;
+
+            // Any instance assignable to ClientObj matches by id alone; nickname and selected are
+            // ignored.
+            ClientObj compare = obj as ClientObj;
+            if (compare == null)
+                return false;
+            else
+                return id == compare.id;
+        }
+
+        public int CompareTo(ClientObj compare)
+        {
+            // A null value means that this object is greater.
+            if (compare == null)
+            {
+                return 1;
+            }
+            else
+                return this.id.CompareTo(compare.id);
+        }
+
+        /// <summary>
+        /// Convert.ToInt32 throws OverflowException when id is outside the int range, so ids must
+        /// fit in an int to be hashed. Equal ids always give equal hashes, as Equals requires.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return Convert.ToInt32(id).GetHashCode();
+        }
+    }
+}
