@@ -194,6 +194,7 @@ namespace TSAPIDatabase
 
             return 0;
         }
+        public Int32 Next() => Next(TSAPIConst.cTBLdLoad);
         public Boolean GotoRecordID(Int32 recordId, Int32 pTBLoadAction)
         {
             bool result;

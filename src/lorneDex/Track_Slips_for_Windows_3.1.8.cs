@@ -59,6 +59,11 @@ namespace lorneDex {
             }
         } // Customer
 
+        public class CustomerOnlineContainerClass : BaseOnlineContainerClass {
+            public CustomerDataClass record_data { get; set; }
+            public string email { get; set; }
+        } // CustomerOnlineContainerClass
+
         public class OnlineCustomerDeleteClass {
             public List<OnlineDeleteClass> customers { get; set; }
         }

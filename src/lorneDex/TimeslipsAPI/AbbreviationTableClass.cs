@@ -1,5 +1,4 @@
 using lorneDex.DataModel;
-using iSlipsAPIConst;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -552,9 +552,8 @@ namespace lorneDex.TimeslipsAPI
             toReturn.EndingAddress = slip.EndingAddress;
             toReturn.RoundTrip = slip.RoundTrip;
             toReturn.TimerOn = slip.TimerOn;
-            // Side tables are written after the main record is saved, so slip.RECID must already
-            // identify the record. For a new slip it is the input's RECID, not the id returned in
-            // toReturn.
+            // Side tables are written after the main record is saved, keyed by the new record's id.
+            slip.RECID = toReturn.RECID;
             SetSlipsExtra(slip);
             SetSlipsNotes(slip);
             return toReturn;

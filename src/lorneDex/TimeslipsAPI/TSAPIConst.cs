@@ -195,6 +195,10 @@ namespace lorneDex.TimeslipsAPI
         public static int cBillStatDoNotBill = 2;
         public static int cBillStatNoCharge = 3;
         public static int cBillStatAddToFF = 4;
+        /// <summary>
+        /// The billed key of a slip that has not been billed yet.
+        /// </summary>
+        public const byte cBillStatUnbilled = 0;
 
         public static ushort cFldSlpExtraCalendarId = 101;
         public static ushort cFldSlpExtraAttachmentLink = 102;
@@ -264,6 +268,12 @@ namespace lorneDex.TimeslipsAPI
         public const int cTBLdLoad = 1;
         public const int cTBLdLockLoad = 2;
         public const int cTBLdLockOnly = 3;
+        public const int cRecGoEqual = cTBLdLoad;
+        public const int cRecGoLock = cTBLdLockLoad;
+
+        // Results of TSAPITable.Next: the end of the range, and an error from the API.
+        public const int cStatusEOF = 0;
+        public const int cStatusError = -100;
 
 
         //Transaction Definitions
@@ -271,6 +281,7 @@ namespace lorneDex.TimeslipsAPI
         public const byte cTrnClassClosed = 2;
         public const byte cTrnClassTemporary = 3;
         public const byte cTrnClassInactive = 4;
+        public const byte cClassBillingSlip = cTrnClassOpen;
 
         /// <summary>
         /// Name type codes skip 2.
@@ -288,6 +299,8 @@ namespace lorneDex.TimeslipsAPI
 
         public const byte cSlipTypeTime = 1;
         public const byte cSlipTypeExpense = 2;
+        public const byte cTransTypeSlip = cSlipTypeTime;
+        public const byte cTransTypeExp = cSlipTypeExpense;
 
         public const byte cARTypePayment = 1;
         public const byte cARTypeCredit = 2;

@@ -36,7 +36,7 @@ namespace lorneDex.Online.Networking
 
     public class WordPressClient
     {
-        private const string baseURLString = "https://www.shop-portal.example";
+        private static readonly string baseURLString = Environment.GetEnvironmentVariable("SHOP_PORTAL_URL") ?? "https://www.shop-portal.example";
         private RestClient restClient;
         private NewtonsoftJsonSerializer newtonsoftJsonSerializer;
         public static WordPressClient Instance { get; } = new WordPressClient();
