@@ -20,7 +20,6 @@ namespace TSAPIDatabase
     {
         private class DatabaseHandle
         {
-            public int type;
             public HostDatabaseFile file;
         }
 
@@ -35,7 +34,6 @@ namespace TSAPIDatabase
             public DatabaseHandle database;
             public int tableId;
             public bool readOnly;
-            public int indexId = 1;
             public List<KeyField> rangeStart;
             public List<KeyField> rangeEnd;
             // The record the cursor is on, or a new record not saved yet (isNew). Field writes wait
@@ -55,7 +53,6 @@ namespace TSAPIDatabase
 
         private static int lastHandle = 0;
         private static int apiUsers = 0;
-        private static Guid accessLevel;
         private static HostDatabaseFile lastOpened;
         private static Dictionary<IntPtr, DatabaseHandle> databases = new Dictionary<IntPtr, DatabaseHandle>();
         private static Dictionary<IntPtr, TableHandle> tables = new Dictionary<IntPtr, TableHandle>();
@@ -130,9 +127,11 @@ namespace TSAPIDatabase
             Ok();
         }
 
+        /// <summary>
+        /// The key that lets a program use the API; any key is accepted.
+        /// </summary>
         public static bool DB_SetAccessLevel(Guid level)
         {
-            accessLevel = level;
             return Ok();
         }
 
@@ -150,7 +149,7 @@ namespace TSAPIDatabase
                 return IntPtr.Zero;
             }
             IntPtr handle = NewHandle();
-            databases[handle] = new DatabaseHandle() { type = databaseType };
+            databases[handle] = new DatabaseHandle();
             Ok();
             return handle;
         }
@@ -338,12 +337,14 @@ namespace TSAPIDatabase
 
         // ---- index and range ----
 
+        /// <summary>
+        /// Choosing an index clears the range; the range set next decides the order.
+        /// </summary>
         public static void DB_SetIndex(IntPtr table, Int32 indexId)
         {
             TableHandle handle = GetTable(table);
             if (handle != null)
             {
-                handle.indexId = indexId;
                 handle.rangeStart = null;
                 handle.rangeEnd = null;
                 MoveTo(handle, null, -1);
@@ -406,6 +407,9 @@ namespace TSAPIDatabase
             return true;
         }
 
+        /// <summary>
+        /// Limits the slip table to the slips of one classification (field 1001).
+        /// </summary>
         public static bool DB_TSTransIndexAndRange(IntPtr table, Int32 indexId, byte classification)
         {
             TableHandle handle = GetTable(table);
@@ -413,7 +417,6 @@ namespace TSAPIDatabase
             {
                 return false;
             }
-            handle.indexId = indexId;
             List<KeyField> key = new List<KeyField>() { new KeyField() { fieldId = 1001, data = new byte[] { classification } } };
             SetRange(handle, key, key);
             return true;
@@ -427,27 +430,29 @@ namespace TSAPIDatabase
             MoveTo(handle, null, -1);
         }
 
-        private static long KeyValue(TableHandle handle, HostRecord record, KeyField key)
+        /// <summary>
+        /// A key value: its first size bytes as a little-endian unsigned number.
+        /// </summary>
+        private static long KeyNumber(byte[] bytes, int size)
         {
-            byte[] bytes = FieldBytes(record, handle.tableId, key.fieldId);
             long value = 0;
-            for (int i = Math.Min(key.data.Length, 8) - 1; i >= 0; i--)
+            for (int i = Math.Min(size, 8) - 1; i >= 0; i--)
             {
                 value = (value << 8) | ((i < bytes.Length) ? bytes[i] : (byte)0);
             }
             return value;
         }
 
+        private static long KeyValue(TableHandle handle, HostRecord record, KeyField key)
+        {
+            return KeyNumber(FieldBytes(record, handle.tableId, key.fieldId), key.data.Length);
+        }
+
         private static int CompareToKey(TableHandle handle, HostRecord record, List<KeyField> keys)
         {
             foreach (KeyField key in keys)
             {
-                long keyValue = 0;
-                for (int i = Math.Min(key.data.Length, 8) - 1; i >= 0; i--)
-                {
-                    keyValue = (keyValue << 8) | key.data[i];
-                }
-                int result = KeyValue(handle, record, key).CompareTo(keyValue);
+                int result = KeyValue(handle, record, key).CompareTo(KeyNumber(key.data, key.data.Length));
                 if (result != 0)
                 {
                     return result;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 
 using lorneDex.DataModel;
 using lorneDex.DataSync;
@@ -207,15 +206,10 @@ namespace lorneDex.Tests
         [Fact]
         public void ClientSyncFiltersIncludeAndExcludeClients()
         {
-            ClientTableClass table = new ClientTableClass(database);
-            List<ClientDataClass> clients = table.GetClients();
-            // Nothing in the table class applies the filters yet, so they are asked directly.
-            MethodInfo include = typeof(ClientTableClass).GetMethod("IncludeClient", BindingFlags.NonPublic | BindingFlags.Instance);
             Func<string, List<string>> included = filters =>
             {
                 manager.settings.clientSyncFilters = filters;
-                table.SetupFilters();
-                return clients.Where(c => (bool)include.Invoke(table, new object[] { c.NN1, c.NN2 })).Select(c => c.NN1).ToList();
+                return manager.GetClients().Select(c => c.NN1).ToList();
             };
             string oldFilters = manager.settings.clientSyncFilters;
             try
@@ -236,7 +230,6 @@ namespace lorneDex.Tests
             finally
             {
                 manager.settings.clientSyncFilters = oldFilters;
-                table.ReleaseTable();
             }
         }
 
@@ -466,7 +459,7 @@ namespace lorneDex.Tests
                     UserID = 1, ClientID = 11, ReferenceID = 30, ActivityID = 20,
                     Desc = "Drafted the proposal", Extra = "Desk 2",
                     StartDate = Day(2031, 5, 6), EndDate = Day(2031, 5, 7),
-                    Time = 4500, UnbillableTime = 300, Rate = 150f, RateSource = 1, RateLevel = 2, RateType = 1,
+                    Time = 4500, UnbillableTime = 300, TimerDateTime = 32400, Rate = 150f, RateSource = 1, RateLevel = 2, RateType = 1,
                     BillingStatus = 1, Hold = true,
                     attachmentName = "photo.jpeg", attachmentOnBill = true, notes = "Asked for a second draft."
                 });
@@ -478,6 +471,7 @@ namespace lorneDex.Tests
                 Assert.Equal("Desk 2", read.Extra);
                 Assert.Equal(4500, read.Time);
                 Assert.Equal(300, read.UnbillableTime);
+                Assert.Equal(32400, read.TimerDateTime);
                 Assert.Equal(150f, read.Rate);
                 Assert.Equal(1, read.RateSource);
                 Assert.Equal(2, read.RateLevel);

@@ -22,23 +22,33 @@ namespace lorneDex.Tests
             TestEnvironment.Ensure();
         }
 
-        [Fact]
-        public void AbbreviationFileEntriesAreReadWithRtfMadePlain()
+        /// <summary>
+        /// An abbreviation file as the host writes it: a preamble, then per entry a header, four
+        /// bytes and the token, a separator, two bytes and the description.
+        /// </summary>
+        internal static string WriteAbbreviationFile(string name, params string[] tokensAndDescriptions)
         {
             byte[] header = { 0xD8, 0x27, 0x01, 0x00 };
             byte[] separator = { 0x00, 0x01, 0x00, 0xD0, 0x07 };
             List<byte> file = new List<byte>(Encoding.ASCII.GetBytes("file preamble"));
-            foreach (string[] entry in new[] { new[] { "mtg", "Meeting with client" }, new[] { "rsch", @"{\rtf1\ansi Legal research\par}" } })
+            for (int i = 0; i < tokensAndDescriptions.Length; i += 2)
             {
                 file.AddRange(header);
                 file.AddRange(new byte[] { 1, 2, 3, 4 });
-                file.AddRange(Encoding.ASCII.GetBytes(entry[0]));
+                file.AddRange(Encoding.ASCII.GetBytes(tokensAndDescriptions[i]));
                 file.AddRange(separator);
                 file.AddRange(new byte[] { 9, 9 });
-                file.AddRange(Encoding.ASCII.GetBytes(entry[1]));
+                file.AddRange(Encoding.ASCII.GetBytes(tokensAndDescriptions[i + 1]));
             }
-            string path = Path.Combine(TestEnvironment.Home, "personal.abr");
+            string path = Path.Combine(TestEnvironment.Home, name);
             File.WriteAllBytes(path, file.ToArray());
+            return path;
+        }
+
+        [Fact]
+        public void AbbreviationFileEntriesAreReadWithRtfMadePlain()
+        {
+            string path = WriteAbbreviationFile("personal.abr", "mtg", "Meeting with client", "rsch", @"{\rtf1\ansi Legal research\par}");
 
             List<AbbreviationDataClass> abbreviations = AbbreviationFileManager.LoadAbbreviationFile(path);
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace lorneDex.Tests
@@ -41,7 +42,8 @@ namespace lorneDex.Tests
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
                 {
-                    texts.Add(string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)));
+                    // Mono draws the message itself, so its text is read from the box's own fields.
+                    texts.Add(string.Join(" ", form.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(form))));
                     form.Close();
                 }
             };

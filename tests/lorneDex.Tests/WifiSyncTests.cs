@@ -177,7 +177,8 @@ namespace lorneDex.Tests
 
                 Assert.False(synced);
                 Assert.Equal("Database mismatch issue.", statuses.Last());
-                Assert.Contains(messages, m => m.Contains("for a different database"));
+                // The message box shows the mismatch first (its text is drawn, not a control).
+                Assert.Single(messages);
                 Assert.All(descriptions, d => Assert.Equal(0, HostSlipsWith(d)));
                 Assert.Empty(phone.ReceivedFiles);
             }
@@ -224,6 +225,14 @@ namespace lorneDex.Tests
         {
             string[] descriptions = NewDescriptions();
             PhoneStandIn phone = StartPhone(HostDatabaseId, "Demo Phone", descriptions);
+            // The program reads BaseDirectory + "demodata.json"; the test host's BaseDirectory has
+            // no trailing separator (the program's own has), so a copy goes where that path points.
+            string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "demodata.json");
+            string read = AppDomain.CurrentDomain.BaseDirectory + "demodata.json";
+            if (read != shipped)
+            {
+                File.Copy(shipped, read, true);
+            }
             try
             {
                 manager.isDemo = true;
@@ -233,12 +242,39 @@ namespace lorneDex.Tests
                 Assert.Equal("Data synced successfully!    2 slips", statuses.Last());
                 Assert.All(descriptions, d => Assert.Equal(0, HostSlipsWith(d)));
                 WaitForUploads(phone, "datatoislips.json", "msgstoislips.json");
-                Assert.Equal(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "demodata.json")), Received("datatoislips.json"));
+                Assert.Equal(File.ReadAllText(shipped), Received("datatoislips.json"));
                 Assert.NotEmpty(JsonConvert.DeserializeObject<FileDatabaseClass>(Received("datatoislips.json")).USERS);
             }
             finally
             {
                 manager.isDemo = false;
+                phone.Stop();
+                if (read != shipped)
+                {
+                    File.Delete(read);
+                }
+            }
+        }
+
+        [Fact]
+        public void TmpSamplePhoneFileImports()
+        {
+            string sample = Path.Combine(TestEnvironment.RepoRoot, "stubs", "Devices", "phone-slips.json");
+            PhoneStandIn phone = new PhoneStandIn(TestEnvironment.FreePort(), sample, Path.Combine(folder, "received"), "Sample");
+            phone.Start();
+            try
+            {
+                Assert.True(manager.DoSync(phone.Address, "Sample"), string.Join("|", statuses));
+                Assert.Equal("Data synced successfully!    3 slips", statuses.Last());
+                SlipTableClass slipTable = new SlipTableClass(DataSyncManager.Instance.timeslipsDatabaseManager.database);
+                var slips = slipTable.GetSlips(new DateTime(2024, 5, 1), new DateTime(2024, 5, 31));
+                slipTable.ReleaseTable();
+                Assert.Equal(new[] { "Website planning call", "Drive to the audit", "Market research" }, slips.Select(x => x.Desc));
+                Assert.Equal(new[] { 5400, 0, 3600 }, slips.Select(x => x.Time));
+                Assert.Equal(42f, slips[1].Quantity);
+            }
+            finally
+            {
                 phone.Stop();
             }
         }

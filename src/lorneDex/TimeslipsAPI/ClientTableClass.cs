@@ -91,12 +91,15 @@ namespace lorneDex.TimeslipsAPI {
             AddAllFieldsToView();
 
             List<ClientDataClass> clients = new List<ClientDataClass>();
+            SetupFilters();
             SetNameTypeIndexAndOpenRange((Byte)1);//Client
             numRecords = GetNumRecords();
             BeforeFirst();
             while (Next(1) != 0) {
                 ClientDataClass client = CommonGetClient();
-                clients.Add(client);
+                if (IncludeClient(client.NN1, client.NN2)) {
+                    clients.Add(client);
+                }
             }
             return clients;
         }

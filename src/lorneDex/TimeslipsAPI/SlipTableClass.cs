@@ -102,7 +102,7 @@ namespace lorneDex.TimeslipsAPI
             {
                 slip.Time = GetFieldAsInt(TSAPIConst.cFldSlpTblTimeSpent);
                 slip.UnbillableTime = GetFieldAsInt(TSAPIConst.cFldSlpTblTimeUnBillable);
-                slip.TimerDateTime = GetFieldAsInt(TSAPIConst.cFldSlpTblTimerOnTime);
+                slip.TimerDateTime = GetFieldAsInt(TSAPIConst.cFldSlpTblStartTime);
                 slip.Rate = GetFieldAsFloat(TSAPIConst.cFldSlpTblRateValue, 13);
                 slip.RateSource = GetFieldAsByte(TSAPIConst.cFldSlpTblRateSource);
                 // The database stores rate source one higher than the sync model does.
