@@ -2,7 +2,8 @@
 // members WifiSyncManager calls, plus Publish for the phone stand-in.
 // It finds only services registered on this machine: a published service is one small file
 // "<name>" holding "<process id> <address>:<port>" in a folder named by its type under the temp
-// directory. Multicast does not work on these machines' loopback, so no mDNS is sent or heard.
+// directory, or under ZEROCONF_REGISTRY when that is set (so tests see only their own services).
+// Multicast does not work on these machines' loopback, so no mDNS is sent or heard.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -24,7 +25,10 @@ namespace ZeroconfService
     {
         public static string TypeFolder(string type)
         {
-            return Path.Combine(Path.GetTempPath(), "zeroconf-services", type.Trim('.'));
+            string registry = Environment.GetEnvironmentVariable("ZEROCONF_REGISTRY");
+            if (String.IsNullOrEmpty(registry))
+                registry = Path.Combine(Path.GetTempPath(), "zeroconf-services");
+            return Path.Combine(registry, type.Trim('.'));
         }
 
         /// <summary>

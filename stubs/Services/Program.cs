@@ -30,7 +30,8 @@ namespace Stubs
             string phoneSlips = Arg(args, 2, Environment.GetEnvironmentVariable("PHONE_SLIPS") ?? Path.Combine(exeFolder, "phone-slips.json"));
             string phoneName = Environment.GetEnvironmentVariable("PHONE_NAME") ?? "Phone";
 
-            var online = new OnlineServiceStandIn(Port("ONLINE_SERVICE_PORT", 5101), seedFile);
+            // The publish log goes beside the S3 folder, away from the seed in the repo.
+            var online = new OnlineServiceStandIn(Port("ONLINE_SERVICE_PORT", 5101), seedFile, Path.GetDirectoryName(Path.GetFullPath(storageFolder)));
             var portal = new ShopPortalStandIn(Port("SHOP_PORTAL_PORT", 5102));
             var s3 = new S3StandIn(Port("S3_PORT", 5103), storageFolder);
             int phonePort = Port("PHONE_PORT", 5104);

@@ -5,6 +5,8 @@ using System.Net;
 
 using lorneDex.DataModel;
 using lorneDex.DataSync;
+using lorneDex.TimeslipsAPI;
+using Newtonsoft.Json;
 using Stubs;
 using Xunit;
 
@@ -82,6 +84,24 @@ namespace lorneDex.Tests
 
             Assert.All(flagged, onlineId => Assert.False(Stored(onlineId + ".jpeg")));
             Assert.True(Stored(unflagged + ".jpeg"));
+        }
+
+        [Fact]
+        public void AnImportedPhoneSlipEndsWithItsPhotoOnDiskLinkedFromItsSlipExtra()
+        {
+            string photoName = "phone-" + Guid.NewGuid().ToString("N") + ".jpeg";
+            byte[] photo = Upload(photoName);
+            string description = "Photo slip " + Guid.NewGuid().ToString("N");
+            string json = DataSyncManagerTests.PhoneSlipsJson(DataSyncManager.Instance.timeslipsDatabaseManager.databaseId, description, photoName);
+            string path = AttachmentManager.filePathForSlip(JsonConvert.DeserializeObject<FileSlipClass>(json).SLIPS[0]);
+
+            Assert.Equal(1, DataSyncManager.Instance.ImportSlipsJSON(json, false));
+
+            SlipDataClass created = Assert.Single(DataSyncManagerTests.HostSlipsWith(description));
+            SlipTableClass slipTable = new SlipTableClass(DataSyncManager.Instance.timeslipsDatabaseManager.database);
+            Assert.Equal(path, slipTable.GetSlipExtra(created).attachmentLink);
+            slipTable.ReleaseTable();
+            Assert.Equal(photo, File.ReadAllBytes(path));
         }
     }
 }

@@ -54,13 +54,21 @@ namespace lorneDex.Tests
         }
 
         [Fact]
-        public void OkWithADefaultUserWritesTheChoicesIntoTheAccount()
+        public void HidingSlipsNeedsADefaultUserAndOkThenWritesTheChoicesIntoTheAccount()
         {
             CustomerOnlineContainerClass customer = ExistingAccount(false);
             CustomerEntryForm form = Open(customer);
+            Ui.Find<CheckBox>(form, "hideSlipsCheckBox").Checked = true;
+            List<string> messages = new List<string>();
+            Timer closer = Ui.CloseMessageBoxes(messages);
+            Ui.Find<Button>(form, "OKButton").PerformClick();
+            closer.Stop();
+            Assert.Contains(messages, m => m.Contains("you must select a Default User"));
+            Assert.True(form.Visible);
+            Assert.False(customer.record_data.security.hideSlips);
+
             ComboBox users = Ui.Find<ComboBox>(form, "userComboBox");
             users.SelectedIndex = users.Items.Count - 1;
-            Ui.Find<CheckBox>(form, "hideSlipsCheckBox").Checked = true;
             Ui.Find<CheckBox>(form, "canApproveSlipsCheckBox").Checked = true;
             Ui.Find<ComboBox>(form, "timeIncrementComboBox").SelectedIndex = 5;
             Ui.Find<CheckBox>(form, "multiTimerCheckBox").Checked = true;

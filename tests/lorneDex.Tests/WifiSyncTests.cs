@@ -26,6 +26,9 @@ namespace lorneDex.Tests
         public WifiSyncTests()
         {
             TestEnvironment.Ensure();
+            // The test phones register where only this test run looks, so a phone stand-in running
+            // elsewhere on this machine is not found, and a program browsing there does not find these.
+            Environment.SetEnvironmentVariable("ZEROCONF_REGISTRY", Path.Combine(TestEnvironment.Home, "zeroconf-services"));
             manager = WifiSyncManager.Instance;
             manager.parentForm = null;
             manager.isDemo = false;
@@ -156,6 +159,11 @@ namespace lorneDex.Tests
                 Assert.Equal(DataSyncManager.Instance.GetClients().Select(c => c.NN1), sent.CLIENTS.Select(c => c.NN1));
                 Assert.NotEmpty(sent.ACTIVITIES);
                 Assert.NotNull(JsonConvert.DeserializeObject<LegacyMsgsClass>(Received("msgstoislips.json")).MSGS);
+
+                // The uploads gave their connections back, so the phone can be synced again.
+                manager.syncStatus = (text, bold, syncing) => { };
+                Assert.True(manager.DoSync(phone.Address, "Fixed Phone"));
+                Assert.All(descriptions, d => Assert.Equal(2, HostSlipsWith(d)));
             }
             finally
             {
@@ -223,8 +231,6 @@ namespace lorneDex.Tests
         [Fact]
         public void DemoModeSendsDemoDataAndCountsSlipsWithoutImporting()
         {
-            string[] descriptions = NewDescriptions();
-            PhoneStandIn phone = StartPhone(HostDatabaseId, "Demo Phone", descriptions);
             // The program reads BaseDirectory + "demodata.json"; the test host's BaseDirectory has
             // no trailing separator (the program's own has), so a copy goes where that path points.
             string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "demodata.json");
@@ -233,6 +239,8 @@ namespace lorneDex.Tests
             {
                 File.Copy(shipped, read, true);
             }
+            string[] descriptions = NewDescriptions();
+            PhoneStandIn phone = StartPhone(HostDatabaseId, "Demo Phone", descriptions);
             try
             {
                 manager.isDemo = true;
@@ -253,29 +261,6 @@ namespace lorneDex.Tests
                 {
                     File.Delete(read);
                 }
-            }
-        }
-
-        [Fact]
-        public void TmpSamplePhoneFileImports()
-        {
-            string sample = Path.Combine(TestEnvironment.RepoRoot, "stubs", "Devices", "phone-slips.json");
-            PhoneStandIn phone = new PhoneStandIn(TestEnvironment.FreePort(), sample, Path.Combine(folder, "received"), "Sample");
-            phone.Start();
-            try
-            {
-                Assert.True(manager.DoSync(phone.Address, "Sample"), string.Join("|", statuses));
-                Assert.Equal("Data synced successfully!    3 slips", statuses.Last());
-                SlipTableClass slipTable = new SlipTableClass(DataSyncManager.Instance.timeslipsDatabaseManager.database);
-                var slips = slipTable.GetSlips(new DateTime(2024, 5, 1), new DateTime(2024, 5, 31));
-                slipTable.ReleaseTable();
-                Assert.Equal(new[] { "Website planning call", "Drive to the audit", "Market research" }, slips.Select(x => x.Desc));
-                Assert.Equal(new[] { 5400, 0, 3600 }, slips.Select(x => x.Time));
-                Assert.Equal(42f, slips[1].Quantity);
-            }
-            finally
-            {
-                phone.Stop();
             }
         }
     }

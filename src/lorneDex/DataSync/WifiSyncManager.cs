@@ -569,6 +569,9 @@ namespace lorneDex.DataSync
             requestStream.Write(boundaryBytes, 0, boundaryBytes.Length);
             requestStream.Flush();
             requestStream.Close();
+            // Reading the reply hands the connection back, so a later upload to the same phone
+            // does not wait for it.
+            webrequest.GetResponse().Close();
             return null;
         }
 
