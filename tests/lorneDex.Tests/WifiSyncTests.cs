@@ -108,10 +108,7 @@ namespace lorneDex.Tests
 
         private static int HostSlipsWith(string description)
         {
-            SlipTableClass slipTable = new SlipTableClass(DataSyncManager.Instance.timeslipsDatabaseManager.database);
-            int count = slipTable.GetSlips(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1)).Count(s => s.Desc == description);
-            slipTable.ReleaseTable();
-            return count;
+            return DataSyncManagerTests.HostSlipsWith(description).Count;
         }
 
         private static void WaitForUploads(PhoneStandIn phone, params string[] fileNames)
