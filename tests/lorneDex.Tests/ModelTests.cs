@@ -93,6 +93,28 @@ namespace lorneDex.Tests
         }
 
         [Fact]
+        public void TheNewestHostLibraryIsCopiedIntoTheProgramFolder()
+        {
+            string installPath = Path.Combine(TestEnvironment.Home, "host-install") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(installPath);
+            // Any two libraries with file versions do: the install folder holds the newer one.
+            File.Copy(typeof(JsonConvert).Assembly.Location, installPath + "TSDBAP32.DLL", true);
+            string programCopy = Path.Combine(System.Windows.Forms.Application.StartupPath, "TSDBAP32.DLL");
+            File.Copy(typeof(Assert).Assembly.Location, programCopy, true);
+            Registry.CurrentUser.CreateSubKey(@"Software\Sage\Timeslips\v21\General").SetValue("InstallPath", installPath);
+            try
+            {
+                new TSAPIDLLManager().FindMostRecentAPIDLLs();
+
+                Assert.Equal(File.ReadAllBytes(installPath + "TSDBAP32.DLL"), File.ReadAllBytes(programCopy));
+            }
+            finally
+            {
+                File.Delete(programCopy);
+            }
+        }
+
+        [Fact]
         public void DevicesStringListsEachDeviceWithItsAppVersion()
         {
             CustomerDataClass customer = new CustomerDataClass();
