@@ -15,6 +15,7 @@ namespace lorneDex
         private System.Windows.Forms.Button editButton;
         private System.Windows.Forms.GroupBox wifiGroupBox;
         private System.Windows.Forms.Label syncStatusLabel;
+        private System.Windows.Forms.CheckBox demoCheckBox;
         private System.Windows.Forms.Button syncButton;
 
         /// <summary>
@@ -46,6 +47,7 @@ namespace lorneDex
             this.editButton = new System.Windows.Forms.Button();
             this.wifiGroupBox = new System.Windows.Forms.GroupBox();
             this.syncStatusLabel = new System.Windows.Forms.Label();
+            this.demoCheckBox = new System.Windows.Forms.CheckBox();
             this.syncButton = new System.Windows.Forms.Button();
             this.accountsGroupBox.SuspendLayout();
             this.wifiGroupBox.SuspendLayout();
@@ -123,6 +125,7 @@ namespace lorneDex
             this.wifiGroupBox.Anchor = ((System.Windows.Forms.AnchorStyles) (((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)
                         | System.Windows.Forms.AnchorStyles.Right)));
             this.wifiGroupBox.Controls.Add(this.syncStatusLabel);
+            this.wifiGroupBox.Controls.Add(this.demoCheckBox);
             this.wifiGroupBox.Controls.Add(this.syncButton);
             this.wifiGroupBox.ForeColor = System.Drawing.Color.FromArgb(((int) (((byte) (255)))), ((int) (((byte) (243)))), ((int) (((byte) (217)))));
             this.wifiGroupBox.Location = new System.Drawing.Point(12, 265);
@@ -138,9 +141,19 @@ namespace lorneDex
                         | System.Windows.Forms.AnchorStyles.Right)));
             this.syncStatusLabel.Location = new System.Drawing.Point(11, 22);
             this.syncStatusLabel.Name = "syncStatusLabel";
-            this.syncStatusLabel.Size = new System.Drawing.Size(357, 18);
+            this.syncStatusLabel.Size = new System.Drawing.Size(297, 18);
             this.syncStatusLabel.TabIndex = 0;
             this.syncStatusLabel.Text = "Press Sync to look for devices.";
+            //
+            // demoCheckBox
+            //
+            this.demoCheckBox.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.demoCheckBox.Location = new System.Drawing.Point(314, 20);
+            this.demoCheckBox.Name = "demoCheckBox";
+            this.demoCheckBox.Size = new System.Drawing.Size(54, 20);
+            this.demoCheckBox.TabIndex = 1;
+            this.demoCheckBox.Text = "Demo";
+            this.demoCheckBox.CheckedChanged += new System.EventHandler(this.demoCheckBox_CheckedChanged);
             //
             // syncButton
             //
@@ -150,7 +163,7 @@ namespace lorneDex
             this.syncButton.Location = new System.Drawing.Point(374, 17);
             this.syncButton.Name = "syncButton";
             this.syncButton.Size = new System.Drawing.Size(75, 23);
-            this.syncButton.TabIndex = 1;
+            this.syncButton.TabIndex = 2;
             this.syncButton.Text = "Sync";
             this.syncButton.UseVisualStyleBackColor = false;
             this.syncButton.Click += new System.EventHandler(this.syncButton_Click);

@@ -2,12 +2,15 @@
 // 127.0.0.1, published as "_islips._tcp." through the ZeroconfService stand-in.
 // GET /version, GET /datatodesktop.json (the phone's slips file), and POST /datatoislips.json,
 // /datatoislips.gz and /msgstoislips.json (multipart uploads, saved under receivedFolder).
+// As a phone does, it sends its slips once: after the desktop's data has been uploaded, the slips
+// it last served are synced, and it serves them again only when the slips file is written again.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using ZeroconfService;
 
 namespace Stubs
@@ -31,6 +34,8 @@ namespace Stubs
         string slipsFile;
         string receivedFolder;
         string deviceName;
+        // Last write times of the slips file when it was last served and when its slips were synced.
+        DateTime servedWrite, syncedWrite;
         HttpListener listener;
         NetService service;
 
@@ -116,7 +121,13 @@ namespace Stubs
             else if (method == "GET" && path == "/datatodesktop.json")
             {
                 if (File.Exists(slipsFile))
-                    Reply(response, 200, "application/json", File.ReadAllText(slipsFile));
+                {
+                    servedWrite = File.GetLastWriteTimeUtc(slipsFile);
+                    string slips = File.ReadAllText(slipsFile);
+                    if (servedWrite == syncedWrite)
+                        slips = new JObject(new JProperty("DBINFO", JObject.Parse(slips)["DBINFO"]), new JProperty("SLIPS", new JArray())).ToString();
+                    Reply(response, 200, "application/json", slips);
+                }
                 else
                     Reply(response, 404, "text/plain", "no slips file");
             }
@@ -134,6 +145,8 @@ namespace Stubs
                 {
                     received.Add(fileName);
                 }
+                if (fileName != "msgstoislips.json")
+                    syncedWrite = servedWrite;
                 Reply(response, 200, "text/plain", "OK");
             }
             else

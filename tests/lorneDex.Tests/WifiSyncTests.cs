@@ -157,10 +157,10 @@ namespace lorneDex.Tests
                 Assert.NotEmpty(sent.ACTIVITIES);
                 Assert.NotNull(JsonConvert.DeserializeObject<LegacyMsgsClass>(Received("msgstoislips.json")).MSGS);
 
-                // The uploads gave their connections back, so the phone can be synced again.
+                // The uploads gave their connections back, so the phone can be synced again; its slips came once.
                 manager.syncStatus = (text, bold, syncing) => { };
                 Assert.True(manager.DoSync(phone.Address, "Fixed Phone"));
-                Assert.All(descriptions, d => Assert.Equal(2, HostSlipsWith(d)));
+                Assert.All(descriptions, d => Assert.Equal(1, HostSlipsWith(d)));
             }
             finally
             {
