@@ -2,11 +2,13 @@
 // 127.0.0.1, published as "_islips._tcp." through the ZeroconfService stand-in.
 // GET /version, GET /datatodesktop.json (the phone's slips file), and POST /datatoislips.json,
 // /datatoislips.gz and /msgstoislips.json (multipart uploads, saved under receivedFolder).
-// As a phone does, it sends its slips once: after the desktop's data has been uploaded, the slips
-// it last served are synced, and it serves them again only when the slips file is written again.
+// As a phone does, it sends its slips once: after the desktop's data for the slips' database has
+// been uploaded (demo data is another's), the slips it last served are synced, and it serves them
+// again only when the slips file is written again.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -36,6 +38,7 @@ namespace Stubs
         string deviceName;
         // Last write times of the slips file when it was last served and when its slips were synced.
         DateTime servedWrite, syncedWrite;
+        string servedDatabaseId;
         HttpListener listener;
         NetService service;
 
@@ -124,8 +127,10 @@ namespace Stubs
                 {
                     servedWrite = File.GetLastWriteTimeUtc(slipsFile);
                     string slips = File.ReadAllText(slipsFile);
+                    JToken databaseInfo = JObject.Parse(slips)["DBINFO"];
+                    servedDatabaseId = (string) databaseInfo["DBID"];
                     if (servedWrite == syncedWrite)
-                        slips = new JObject(new JProperty("DBINFO", JObject.Parse(slips)["DBINFO"]), new JProperty("SLIPS", new JArray())).ToString();
+                        slips = new JObject(new JProperty("DBINFO", databaseInfo), new JProperty("SLIPS", new JArray())).ToString();
                     Reply(response, 200, "application/json", slips);
                 }
                 else
@@ -140,13 +145,20 @@ namespace Stubs
                     context.Request.InputStream.CopyTo(memory);
                     body = memory.ToArray();
                 }
-                File.WriteAllBytes(Path.Combine(receivedFolder, fileName), FilePart(body, context.Request.ContentType));
+                byte[] file = FilePart(body, context.Request.ContentType);
+                File.WriteAllBytes(Path.Combine(receivedFolder, fileName), file);
+                if (fileName != "msgstoislips.json")
+                {
+                    Stream data = new MemoryStream(file);
+                    if (fileName.EndsWith(".gz"))
+                        data = new GZipStream(data, CompressionMode.Decompress);
+                    if ((string) JObject.Parse(new StreamReader(data).ReadToEnd())["GENERAL"]["DBID"] == servedDatabaseId)
+                        syncedWrite = servedWrite;
+                }
                 lock (received)
                 {
                     received.Add(fileName);
                 }
-                if (fileName != "msgstoislips.json")
-                    syncedWrite = servedWrite;
                 Reply(response, 200, "text/plain", "OK");
             }
             else
