@@ -55,7 +55,7 @@ namespace DeviceSettingClass
 		public string GetJustAddress( int index )
 		{
 			string address = this.GetDevice( index ).IPAddress;
-			if( address.Length > 6 )
+			if( address.Length > 6 && address.Contains( ":" ) )
 				return address.Substring( 0, address.LastIndexOf( ":" ) );
 			return "";
 		}
@@ -63,7 +63,7 @@ namespace DeviceSettingClass
 		public int GetPort( int index )
 		{
 			string address = this.GetDevice( index ).IPAddress;
-			if( address.Length > 6 )
+			if( address.Length > 6 && address.Contains( ":" ) )
 			{
 				string portString = address.Substring( address.IndexOf( ":" ) + 1, address.Length - ( address.IndexOf( ":" ) + 1 ) );
 				return Convert.ToInt32( portString );

@@ -372,9 +372,13 @@ namespace SettingsClass
 
                 slipAllTSCheckDays = ReadInt(cSlipAllTSCheckDays, slipAllTSCheckDays);
 
-                // Null if absent; WriteSettingsXML then omits the element, which shifts every
-                // later index on the next read.
-                tsPassword = ReadString(cTSPassword);
+                // Encrypted like the admin credentials; older files hold it as plain text. An
+                // absent element keeps the default.
+                string password = ReadString(cTSPassword);
+                if (password != null)
+                {
+                    try { tsPassword = Encryption.Decrypt(password); } catch { tsPassword = password; }
+                }
 
                 askedTSPassword = ReadBoolean(cAskedTSPassword, askedTSPassword);
 
@@ -554,12 +558,9 @@ namespace SettingsClass
             WriteIntValue("SlipAllCheckDays", slipAllTSCheckDays);
 
 
-            // Skipping this element when null shifts every later element down by one position on
-            // read.
-            if(tsPassword != null)
-            {
-                WriteStringValue("TSInternal", tsPassword);
-            }
+            // Always written, so every later element keeps its read position; a null password is
+            // stored as an empty one.
+            WriteStringValue("TSInternal", Encryption.Encrypt(tsPassword ?? ""));
 
             WriteBooleanValue("TSInternalAsked", askedTSPassword);
 

@@ -41,7 +41,9 @@ namespace TSAPIDatabase
                 if (disposing)
                 {
                     CloseDatabase();
-                    TSDBAP32Wrapper.DB_APIDispose();
+                    // Disconnect has already disposed the API.
+                    if (!needToSetupAPI)
+                        TSDBAP32Wrapper.DB_APIDispose();
                 }
             }
             finally
@@ -66,13 +68,14 @@ namespace TSAPIDatabase
             if(needToSetupAPI)
             {
                 SetupAPI();
+                needToSetupAPI = false;
             }
 
-            // Closes any open handle before replacing it. The handle is not released here, unlike
-            // in CloseDatabase.
+            // Closes and releases any open handle before replacing it, as CloseDatabase does.
             if (database != IntPtr.Zero)
             {
                 TSDBAP32Wrapper.DB_CloseDatabase(database);
+                TSDBAP32Wrapper.DB_ReleaseDatabase(database);
                 TSError.CheckError();
             }
 

@@ -350,7 +350,7 @@ namespace TSAPIDatabase
                 Boolean hasChanged = false;
                 bool isLocked = TSDBAP32Wrapper.DB_IsLockedRecord(table, hasChanged);
                 TSError.CheckError();
-                return hasChanged;
+                return isLocked;
             }
             else
                 return false;
@@ -640,21 +640,20 @@ namespace TSAPIDatabase
             if (time == -1)
                 return "";
 
-            // The value is seconds since midnight. For example, 45296 gives 12 hours, 34 minutes
-            // and 56 seconds.
+            // The value is seconds since midnight. For example, 45296 gives "12:34:56".
             Int32 hours = time / 3600;
             Int32 minutes = (time % 3600) / 60;
             Int32 seconds = (time % 60);
             try
             {
                 TimeSpan span = new TimeSpan(hours, minutes, seconds);
-                return span.ToString("tt");
+                return span.ToString();
             }
             catch
             {
                 hours = hours - 12;
                 TimeSpan span = new TimeSpan(hours, minutes, seconds);
-                return span.ToString("tt");
+                return span.ToString();
             }
         }
 
@@ -819,13 +818,13 @@ namespace TSAPIDatabase
             {
                 int pos = First(1);
 
-                // The loop stops when First or Next returns 0.
-                while (pos != 0)
+                // The loop stops when First or Next returns 0, or Next reports an error.
+                while (pos != TSAPIConst.cStatusEOF && pos != TSAPIConst.cStatusError)
                 {
 
                     BaseDataClass cl = new BaseDataClass();
-                    cl.RECID = GetFieldAsInt(TSAPIConst.cFldAllIDRecord, cFDTRecordID);
-                    cl.EDITCOUNT = GetFieldAsInt(TSAPIConst.cFldAllEditCount, cFDTRecordID);
+                    cl.RECID = GetFieldAsInt(TSAPIConst.cFldAllIDRecord);
+                    cl.EDITCOUNT = GetFieldAsInt(TSAPIConst.cFldAllEditCount);
                     dateList.Add(cl);
 
                     pos = Next(1);

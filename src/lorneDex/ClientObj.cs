@@ -46,12 +46,11 @@ namespace lorneDex
         }
 
         /// <summary>
-        /// Convert.ToInt32 throws OverflowException when id is outside the int range, so ids must
-        /// fit in an int to be hashed. Equal ids always give equal hashes, as Equals requires.
+        /// Equal ids always give equal hashes, as Equals requires.
         /// </summary>
         public override int GetHashCode()
         {
-            return Convert.ToInt32(id).GetHashCode();
+            return id.GetHashCode();
         }
     }
 }

@@ -597,6 +597,24 @@ namespace lorneDex.Tests
         }
 
         [Fact]
+        public void ATableReportsEditCountsLocksAndTimes()
+        {
+            TSAPITable table = new TSAPITable(database, TSAPIConst.cTblIDName);
+            table.AddAllFieldsToView();
+            Assert.Equal(3, table.GetSQLSyncRecords().Single(r => r.RECID == 1).EDITCOUNT);
+
+            table.GotoRecordID(1, TSAPIConst.cTBLdLoad);
+            table.LockRecord(false);
+            Assert.True(table.IsLockedRecord());
+            table.UnlockRecord();
+            Assert.False(table.IsLockedRecord());
+
+            table.SetIntField(100, 45296);
+            Assert.Equal("12:34:56", table.GetFieldAsString(100, TSAPITable.cFDTTime));
+            table.ReleaseTable();
+        }
+
+        [Fact]
         public void OpenDatabaseReportsAMissingFileAndSetsTheIdOfAGoodOne()
         {
             TSAPIDatabaseManager databaseManager = new TSAPIDatabaseManager();

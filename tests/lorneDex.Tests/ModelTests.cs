@@ -125,6 +125,14 @@ namespace lorneDex.Tests
         }
 
         [Fact]
+        public void ClientsAndUsersWithLongIdsAreFoundInASet()
+        {
+            long id = int.MaxValue + 1L;
+            Assert.Contains(new ClientObj("Acme", id, false), new HashSet<ClientObj>() { new ClientObj("Acme", id, true) });
+            Assert.Contains(new UserObj("Alice", id, false), new HashSet<UserObj>() { new UserObj("Alice", id, true) });
+        }
+
+        [Fact]
         public void SlipEndDateIsADaySerial()
         {
             Assert.Equal(new DateTime(1900, 1, 1), new SlipDataClass() { EndDate = "2" }.GetEndDate());

@@ -51,6 +51,7 @@ namespace lorneDex.Tests
             }
             string text = File.ReadAllText(path);
             Assert.DoesNotContain("pass:with:colons", text);
+            Assert.DoesNotContain("tsPassword 'value'", text);
             Assert.DoesNotContain("adminOnlineEmail", text);
         }
 
@@ -80,6 +81,13 @@ namespace lorneDex.Tests
             Assert.Equal(defaults.slipAllTSCheckDays, read.slipAllTSCheckDays);
             Assert.Equal(defaults.periodicCheck, read.periodicCheck);
             Assert.Equal(defaults.attachmentsPath, read.attachmentsPath);
+
+            // Saved and read again, every later setting stays in its place.
+            read.WriteSettingsXML(Path.Combine(folder, "again.xml"));
+            Settings again = new Settings();
+            again.ReadSettingsXML(Path.Combine(folder, "again.xml"));
+            Assert.Equal(defaults.periodicCheck, again.periodicCheck);
+            Assert.Equal(defaults.slipCheckLimit, again.slipCheckLimit);
         }
 
         [Fact]

@@ -89,6 +89,8 @@ namespace lorneDex.Tests
         {
             AbbreviationDataClass abbreviation = new AbbreviationDataClass() { RECID = 9400, TOKEN = "it's", DESC = "say \"it's\"", onlineId = "a1" };
             abbreviation.InsertIntoSyncDatabase();
+            manager.ExecuteSqlOnSyncDatabase("UPDATE ABBREVIATION SET EDITCOUNT = 5 WHERE \"DESC\" = 'say \"it''s\"'");
+            Assert.Equal(5, manager.FindSyncRecordByRecId("ABBREVIATION", 9400).EDITCOUNT);
             abbreviation.RECID = 9401;
             abbreviation.DESC = "changed";
             abbreviation.UpdateSyncDatabaseByToken();

@@ -14,9 +14,9 @@ namespace lorneDex.DataModel
         public string customerId { get; set; }
 
         /// <summary>
-        /// Doubles both " and ' quotes in DESC, and throws if DESC is null.
+        /// Doubles the ' quotes in DESC for its single-quoted literal, and throws if DESC is null.
         /// </summary>
-        private string SQLDesc() { return DESC.Replace(@"""", @"""""").Replace("'", "''"); }
+        private string SQLDesc() { return DESC.Replace("'", "''"); }
         /// <summary>
         /// Values are joined straight into the SQL; only the string fields go through escaping.
         /// </summary>
