@@ -83,10 +83,15 @@ namespace lorneDex.Tests
         {
             RegistryKey baseKey = Registry.CurrentUser.CreateSubKey(@"Software\Sage\Timeslips");
             baseKey.CreateSubKey("v19");
-            baseKey.CreateSubKey("v21").CreateSubKey("Station");
+            RegistryKey station = baseKey.CreateSubKey("v21").CreateSubKey("Station");
             baseKey.CreateSubKey("Settings");
 
             Assert.Equal(21, TSAPIDLLManager.TimeslipsVersion());
+            // A missing login id, or one not stored as a number, reads as zero.
+            station.DeleteValue("UserLoginID", false);
+            Assert.Equal(0, TSAPIDLLManager.GetUserLoginID());
+            station.SetValue("UserLoginID", "7");
+            Assert.Equal(0, TSAPIDLLManager.GetUserLoginID());
             TSAPIDLLManager.SetUserLoginID(42);
             Assert.Equal(42, TSAPIDLLManager.GetUserLoginID());
             Assert.Equal(42, (int) baseKey.OpenSubKey(@"v21\Station").GetValue("UserLoginID"));
@@ -99,6 +104,9 @@ namespace lorneDex.Tests
             Directory.CreateDirectory(installPath);
             // Any two libraries with file versions do: the install folder holds the newer one.
             File.Copy(typeof(JsonConvert).Assembly.Location, installPath + "TSDBAP32.DLL", true);
+            // Without the host's registry branch only the system folders are searched.
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\Sage", false);
+            new TSAPIDLLManager().FindMostRecentAPIDLLs();
             string programCopy = Path.Combine(System.Windows.Forms.Application.StartupPath, "TSDBAP32.DLL");
             File.Copy(typeof(Assert).Assembly.Location, programCopy, true);
             Registry.CurrentUser.CreateSubKey(@"Software\Sage\Timeslips\v21\General").SetValue("InstallPath", installPath);

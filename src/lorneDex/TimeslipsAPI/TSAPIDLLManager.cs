@@ -140,9 +140,8 @@ namespace lorneDex.TimeslipsAPI
                     RegistryKey subkey = v_key.OpenSubKey("Station");
                     if (subkey != null)
                     {
-                        // The unboxing cast assumes the value is stored as a DWORD; a missing
-                        // value gives null and the cast throws.
-                        return (int)subkey.GetValue("UserLoginID");
+                        // A missing value, or one not stored as a DWORD, reads as zero.
+                        return (subkey.GetValue("UserLoginID") as int?) ?? 0;
                     }
                 }
             }
@@ -189,9 +188,9 @@ namespace lorneDex.TimeslipsAPI
             }
 
             int version = 0;
-            // Unlike TimeslipsVersion, this reads the base key without a null check, so a machine
-            // with neither registry branch throws here.
-            String[] sub_keys = BaseKey.GetSubKeyNames();
+            // A machine with neither registry branch has no version, and only the system folders
+            // are searched.
+            String[] sub_keys = (BaseKey != null) ? BaseKey.GetSubKeyNames() : new String[0];
             foreach (String sub_key in sub_keys)
             {
                 if ((sub_key.StartsWith("v") && sub_key.Length == 3))
@@ -208,9 +207,8 @@ namespace lorneDex.TimeslipsAPI
                 // switched together with BaseKey above.
                 String Key = "Software\\"+ dir + "\\Timeslips\\v" + version + "\\General";
                 RegistryKey MyKey = Registry.CurrentUser.OpenSubKey(Key);
-                // MyKey is not null-checked, so a version subkey with no General subkey throws
-                // here.
-                if (MyKey.GetValue("InstallPath") != null)
+                // A version subkey with no General subkey gives no install path.
+                if (MyKey != null && MyKey.GetValue("InstallPath") != null)
                 {
                     tsInstallPath = MyKey.GetValue("InstallPath").ToString();
                 }
