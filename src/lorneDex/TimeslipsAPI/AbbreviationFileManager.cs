@@ -26,6 +26,7 @@ namespace lorneDex.TimeslipsAPI
             int length = (int)fs.Length;  // get file length
             byte[] buffer = new byte[length];            // create buffer
             fs.Read(buffer, 0, length);
+            fs.Close();
 
             var abbreviations = Separate(buffer, sAbbreviationHeader);
 
@@ -70,8 +71,6 @@ namespace lorneDex.TimeslipsAPI
             }
             richTextBox.Dispose();
             richTextBox = null;
-
-            fs.Close();
 
             return parsedAbbreviations;
         }
