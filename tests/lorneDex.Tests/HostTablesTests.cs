@@ -191,7 +191,8 @@ namespace lorneDex.Tests
         [Fact]
         public void InfoClassReportsTheDatabaseIdRightsAndTerminology()
         {
-            InfoDataClass info = InfoClass.GetInfoClass(manager.timeslipsDatabaseManager, TSAPIConst.cFldCltInfEmail);
+            int altEmailFieldId = TSAPIConst.cFldCltInfEmail;
+            InfoDataClass info = InfoClass.GetInfoClass(manager.timeslipsDatabaseManager, ref altEmailFieldId);
 
             Assert.Equal("12345", info.DBID);
             Assert.Equal("YES", info.SEC_RATE);
@@ -200,6 +201,7 @@ namespace lorneDex.Tests
             Assert.Equal("Clients", info.TRM_CLIENTS);
             Assert.Equal("References", info.TRM_REFS);
             Assert.Equal("E-mail", info.TRM_PHONE4);
+            Assert.Equal(TSAPIConst.cFldCltInfPhone4, altEmailFieldId);
             Assert.Equal("~", info.PTI);
         }
 
@@ -226,6 +228,17 @@ namespace lorneDex.Tests
                 Assert.DoesNotContain("Gamma", notInternal);
 
                 Assert.Equal(new List<string>() { "Acme" }, included("NN1,False,Start,A|NN2,True,Contains,INT").Where(n => n == "Acme" || n == "Beta" || n == "Gamma").ToList());
+
+                // The changed-client scan leaves out the clients the filters leave out.
+                manager.settings.clientSyncFilters = "NN1,False,Start,A";
+                Untrack("CLIENT", 11, 12);
+                ClientTableClass table = new ClientTableClass(database);
+                table.SetupFilters();
+                var changed = table.GetChangedClients();
+                table.ReleaseTable();
+                Assert.Contains(11L, Ids(changed.Item1));
+                Assert.DoesNotContain(12L, Ids(changed.Item1));
+                Assert.DoesNotContain(12, changed.Item3);
             }
             finally
             {
@@ -284,8 +297,7 @@ namespace lorneDex.Tests
             DateTime from = new DateTime(2024, 1, 1);
             DateTime to = new DateTime(2024, 12, 31);
 
-            // The whole table: the scan stops at the first slip, which is billed; the changed
-            // scan skips billed slips and goes on.
+            // The whole table: both scans skip the billed first slips and go on.
             var whole = WithSlipSettings(true, total, () =>
             {
                 SlipTableClass table = new SlipTableClass(database);
@@ -293,7 +305,9 @@ namespace lorneDex.Tests
                 table.ReleaseTable();
                 return result;
             });
-            Assert.Empty(whole.Item1);
+            Assert.Contains(3L, Ids(whole.Item1));
+            Assert.Contains(6L, Ids(whole.Item1));
+            Assert.DoesNotContain(1L, Ids(whole.Item1));
             Assert.True(whole.Item2.Item4);
             Assert.Contains(3, whole.Item2.Item3);
             Assert.Contains(6, whole.Item2.Item3);
@@ -486,7 +500,7 @@ namespace lorneDex.Tests
                 read.notes = "Second draft sent.";
                 read.attachmentName = "photo.jpeg";
                 read.attachmentOnBill = false;
-                SlipDataClass updated = table.UpdateSlip(read);
+                SlipDataClass updated = table.UpdateSlips(new List<SlipDataClass>() { read }).Single();
                 SlipDataClass reread = table.GetSlipById(created.RECID);
 
                 Assert.True(updated.EDITCOUNT > created.EDITCOUNT);
@@ -594,6 +608,53 @@ namespace lorneDex.Tests
 
             fresh.DeleteRecordByID((int)created.RECID);
             fresh.ReleaseTable();
+        }
+
+        [Fact]
+        public void AbbreviationsAreCreatedAndUpdatedWithTheirText()
+        {
+            AbbreviationTableClass table = new AbbreviationTableClass(database);
+            AbbreviationDataClass created = table.CreateAbbreviation(new AbbreviationDataClass() { TOKEN = "inv", DESC = "Invoice sent" });
+            Assert.Equal("inv", created.TOKEN);
+            Assert.Equal("Invoice sent", created.DESC);
+
+            created.DESC = "Invoice sent by post";
+            Assert.Equal("Invoice sent by post", table.UpdateAbbreviation(created).DESC);
+            Assert.Equal("Invoice sent by post", table.GetAbbreviations().Single(a => a.TOKEN == "inv").DESC);
+            table.DeleteRecordByID((int)created.RECID);
+            table.ReleaseTable();
+        }
+
+        [Fact]
+        public void LookupsByAnUnknownIdGiveNull()
+        {
+            UserTableClass users = new UserTableClass(database);
+            Assert.Null(users.GetUserById(999));
+            users.ReleaseTable();
+            ClientTableClass clients = new ClientTableClass(database);
+            Assert.Null(clients.GetClientById(999));
+            clients.ReleaseTable();
+            ReferenceTableClass references = new ReferenceTableClass(database);
+            Assert.Null(references.GetReferenceById(999));
+            references.ReleaseTable();
+        }
+
+        [Fact]
+        public void UpdatingUsersClientsAndActivitiesReturnsTheStoredRecords()
+        {
+            UserTableClass users = new UserTableClass(database);
+            Assert.Equal(1, users.UpdateUsers(new List<UserDataClass>() { users.GetUserById(1) }).Single().RECID);
+            users.ReleaseTable();
+            ActivityTableClass activities = new ActivityTableClass(database, TSAPIConst.cTblIDActivityName);
+            Assert.Equal(20, activities.UpdateActivities(new List<ActivityDataClass>() { activities.GetActivityById(20) }).Single().RECID);
+            activities.ReleaseTable();
+
+            // An empty default rate source leaves the stored one.
+            ClientTableClass clients = new ClientTableClass(database);
+            ClientDataClass acme = clients.GetClientById(11);
+            acme.DEFRATESRC = "";
+            Assert.Equal("2", clients.UpdateClients(new List<ClientDataClass>() { acme }).Single().DEFRATESRC);
+            clients.ReleaseTable();
         }
 
         [Fact]

@@ -185,7 +185,8 @@ namespace lorneDex.DataSync
             IntPtr database = timeslipsDatabaseManager.database;
             FileDatabaseClass data = new FileDatabaseClass();
 
-            data.GENERAL = InfoClass.GetInfoClass(timeslipsDatabaseManager, TSAPIConst.cFldCltInfEmail);
+            int altEmailFieldId = TSAPIConst.cFldCltInfEmail;
+            data.GENERAL = InfoClass.GetInfoClass(timeslipsDatabaseManager, ref altEmailFieldId);
             data.GENERAL.CFILTERS = settings.clientSyncFilters;
             data.GENERAL.EDIT_APPROVED = settings.editApproved;
             data.GENERAL.onlyAfter = settings.onlyAfter;

@@ -89,13 +89,15 @@ namespace lorneDex.TimeslipsAPI
         }
 
         /// <summary>
-        /// The passed values are not written to fields; only a new record is saved and read back.
+        /// Writes the token and description to a new record, saves it and reads it back.
         /// </summary>
         public AbbreviationDataClass CreateAbbreviation(AbbreviationDataClass abbreviation)
         {
 
             if (NewRecord())
             {
+                SetStringField(TSAPIConst.cFldAbbTblToken, abbreviation.TOKEN);
+                SetStringField(TSAPIConst.cFldAbbTblDescription, abbreviation.DESC);
                 SaveRecord();
                 // Read after saving so RECID reflects the stored record.
                 var createdAbbreviation = GetAbbreviation();
@@ -134,6 +136,8 @@ namespace lorneDex.TimeslipsAPI
             // RECID must convert to int; returns null when the record is not found.
             if (GotoRecordID(Convert.ToInt32(abbreviation.RECID), 2))
             {
+                SetStringField(TSAPIConst.cFldAbbTblToken, abbreviation.TOKEN);
+                SetStringField(TSAPIConst.cFldAbbTblDescription, abbreviation.DESC);
                 SaveRecord();
                 // The record is unlocked before rereading it.
                 UnlockRecord();

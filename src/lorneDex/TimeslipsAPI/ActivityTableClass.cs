@@ -112,7 +112,9 @@ namespace lorneDex.TimeslipsAPI {
         }
 
         public ActivityDataClass GetActivityById(long recordId) {
-            GotoRecordID(Convert.ToInt32(recordId), 1);
+            if (!GotoRecordID(Convert.ToInt32(recordId), 1)) {
+                return null;
+            }
             RichTextBox richTextBox = new RichTextBox();
             ActivityDataClass activity = CommonGetActivity(richTextBox);
             richTextBox.Dispose();
@@ -316,13 +318,13 @@ namespace lorneDex.TimeslipsAPI {
             return null;
         }
 
-        /// <summary>
-        /// Update results are thrown away, so the returned list is always empty.
-        /// </summary>
         public List<ActivityDataClass> UpdateActivities(List<ActivityDataClass> activities) {
             List<ActivityDataClass> newActivies = new List<ActivityDataClass>();
             foreach (ActivityDataClass activity in activities) {
-                UpdateActivity(activity);
+                ActivityDataClass newActivity = UpdateActivity(activity);
+                if(newActivity != null) {
+                    newActivies.Add(newActivity);
+                }
             }
             return newActivies;
         }

@@ -83,7 +83,9 @@ namespace lorneDex.TimeslipsAPI {
         }
 
         public ClientDataClass GetClientById(long recordId) {
-            GotoRecordID(Convert.ToInt32(recordId), 1);
+            if (!GotoRecordID(Convert.ToInt32(recordId), 1)) {
+                return null;
+            }
             return CommonGetClient();
         }
 
@@ -174,10 +176,16 @@ namespace lorneDex.TimeslipsAPI {
             while (next != 0) {
                 int recordId = Convert.ToInt32(GetFieldAsString(TSAPIConst.cFldAllIDRecord, 1));
                 int editCount = Convert.ToInt32(GetFieldAsString(TSAPIConst.cFldAllEditCount, 1));
-                // Every client ID goes into existingIds whether it changed or not, so the caller
-                // can spot clients removed since the last sync.
-                existingIds.Add(recordId);
-                SyncDataClass syncRecord = DataSyncManager.Instance.FindSyncRecordByRecId("CLIENT", recordId);
+                // The sync filters see the nicknames as GetClients does, an empty second one
+                // replaced by the record ID. A client they leave out is neither sent nor listed.
+                string nickName2 = GetFieldAsString(TSAPIConst.cFldNickName2, 16);
+                bool included = IncludeClient(GetFieldAsString(TSAPIConst.cFldNickName1, 16), String.IsNullOrEmpty(nickName2) ? recordId.ToString() : nickName2);
+                // Every included client ID goes into existingIds whether it changed or not, so the
+                // caller can spot clients removed since the last sync.
+                if (included) {
+                    existingIds.Add(recordId);
+                }
+                SyncDataClass syncRecord = included ? DataSyncManager.Instance.FindSyncRecordByRecId("CLIENT", recordId) : null;
                 if (syncRecord != null) {
                     if (syncRecord.EDITCOUNT != editCount) {//Existing record, edited
                         ClientDataClass client = GetClient();
@@ -192,7 +200,7 @@ namespace lorneDex.TimeslipsAPI {
                         }
                         updatedClients.Add(client);
                     }
-                } else {//New record
+                } else if (included) {//New record
                     ClientDataClass client = GetClient();
                     client.newRecord = true;
                     client.addRecordId = null;
@@ -239,10 +247,15 @@ namespace lorneDex.TimeslipsAPI {
 
             table = new TSAPIDatabase.TSAPITable(database, TSAPIConst.cTblIDRateExc);
             if(table.GotoRecordID(Convert.ToInt32(client.RECID), 2)) {
-                // Convert.ToByte throws when DEFRATESRC or DEFRATELVL is null text, not numeric,
-                // or outside 0 to 255. If that happens, the rates below are not written.
-                table.SetByteField(TSAPIConst.cFldRateExcDefRtSrc, Convert.ToByte(client.DEFRATESRC));
-                table.SetByteField(TSAPIConst.cFldRateExcDefRtLvl, Convert.ToByte(client.DEFRATELVL));
+                // A DEFRATESRC or DEFRATELVL that is not a number from 0 to 255 is not written, so
+                // the stored one stays.
+                byte rateSource, rateLevel;
+                if(byte.TryParse(client.DEFRATESRC, out rateSource)) {
+                    table.SetByteField(TSAPIConst.cFldRateExcDefRtSrc, rateSource);
+                }
+                if(byte.TryParse(client.DEFRATELVL, out rateLevel)) {
+                    table.SetByteField(TSAPIConst.cFldRateExcDefRtLvl, rateLevel);
+                }
                 table.UnlockRecord();
                 table.SaveRecord();
             }
@@ -313,13 +326,13 @@ namespace lorneDex.TimeslipsAPI {
             return null;
         }
 
-        /// <summary>
-        /// Results are discarded and the returned list is always empty.
-        /// </summary>
         public List<ClientDataClass> UpdateClients(List<ClientDataClass> clients) {
             List<ClientDataClass> newClients = new List<ClientDataClass>();
             foreach (ClientDataClass client in clients) {
-                UpdateClient(client);
+                ClientDataClass newClient = UpdateClient(client);
+                if(newClient != null) {
+                    newClients.Add(newClient);
+                }
             }
             return newClients;
         }

@@ -12,7 +12,7 @@ namespace lorneDex.TimeslipsAPI
   public class InfoClass
   {
     public static InfoDataClass GetInfoClass(TSAPIDatabaseManager timeslipsDatabaseManager, 
-      int altEmailFieldId)
+      ref int altEmailFieldId)
     {
       InfoDataClass infoClass = new InfoDataClass();
 
@@ -64,8 +64,7 @@ namespace lorneDex.TimeslipsAPI
       infoClass.TRM_SLPCUST = timeslipsDatabaseManager.GetTerminology(TSAPIConst.cTermSlipText, false);
 
       // Phone terms are tried in order 1 to 4 and the first label containing "MAIL" in any case
-      // wins. altEmailFieldId is a by-value parameter, so the caller never sees the field id
-      // chosen here.
+      // wins; its field id is passed back in altEmailFieldId, which keeps its value otherwise.
       if (infoClass.TRM_PHONE1.ToUpper().Contains("MAIL"))
       {
         altEmailFieldId = TSAPIConst.cFldCltInfPhone1;

@@ -76,7 +76,10 @@ namespace lorneDex.TimeslipsAPI
 
     public ReferenceDataClass GetReferenceById(Int64 recordId)
     {
-      GotoRecordID(Convert.ToInt32(recordId), 1);
+      if (!GotoRecordID(Convert.ToInt32(recordId), 1))
+      {
+        return null;
+      }
       return CommonGetReference();
     }
 
@@ -301,8 +304,12 @@ namespace lorneDex.TimeslipsAPI
       if (GotoRecordID(Convert.ToInt32(reference.RECID), 2))
       {
         CommonSetupReference(reference);
-        SaveRecord();
+        bool saved = SaveRecord();
         UnlockRecord();
+        if (!saved)
+        {
+          return null;
+        }
 
         CommonSetupReferenceJoinedTables(reference);
 

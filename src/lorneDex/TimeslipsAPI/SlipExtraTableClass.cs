@@ -19,9 +19,7 @@ namespace lorneDex.TimeslipsAPI
     {
       AddFieldToView(tableId, TSAPIConst.cFldAllIDRecord);
       AddFieldToView(tableId, TSAPIConst.cFldSlpExtraAttachmentLink);
-      // The view adds the bill-included-on field, but the reader and writer use
-      // cFldSlpExtraIncludeOnBill.
-      AddFieldToView(tableId, TSAPIConst.cFldSlpExtraBillIncludedOn);
+      AddFieldToView(tableId, TSAPIConst.cFldSlpExtraIncludeOnBill);
     }
 
     public SlipExtraDataClass CommonGetSlipExtra()
@@ -89,10 +87,10 @@ namespace lorneDex.TimeslipsAPI
       if (GotoRecordID(Convert.ToInt32(slipExtra.recId), 2))
       {
         CommonSetupSlipExtra(slipExtra);
-        SaveRecord();
+        bool saved = SaveRecord();
         UnlockRecord();
 
-        return CommonGetSlipExtra();
+        return saved ? CommonGetSlipExtra() : null;
       }
 
       return null;

@@ -78,9 +78,8 @@ namespace lorneDex.TimeslipsAPI
     }
 
     /// <summary>
-    /// Returns only the first note for the slip, or null. The lookups are freed here but the fields
-    /// keep their stale handles, so a later SetSlipIdRange or ReleaseTable would dispose them
-    /// again.
+    /// Returns only the first note for the slip, or null. The lookups are freed here and their
+    /// fields cleared, so a later SetSlipIdRange or ReleaseTable does not dispose them again.
     /// </summary>
     public SlipNotesDataClass GetSlipNotesBySlipId(Int64 slipId)
     {
@@ -93,12 +92,14 @@ namespace lorneDex.TimeslipsAPI
         SlipNotesDataClass slipNotes = CommonGetSlipNotes();
         DisposeKeyLookupList(startLookup);
         DisposeKeyLookupList(endLookup);
+        startLookup = endLookup = IntPtr.Zero;
         return slipNotes;
       }
       else
       {
         DisposeKeyLookupList(startLookup);
         DisposeKeyLookupList(endLookup);
+        startLookup = endLookup = IntPtr.Zero;
         return null;
       }
     }

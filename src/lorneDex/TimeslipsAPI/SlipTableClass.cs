@@ -253,7 +253,8 @@ namespace lorneDex.TimeslipsAPI
 
             BeforeFirst();
 
-            while (Next() != TSAPIConst.cStatusEOF)
+            int status;
+            while ((status = Next()) != TSAPIConst.cStatusEOF && status != TSAPIConst.cStatusError)
             {
                 DataModel.SlipDataClass slip = CommonGetSlip();
 
@@ -608,7 +609,11 @@ namespace lorneDex.TimeslipsAPI
             List<DataModel.SlipDataClass> toReturn = new List<DataModel.SlipDataClass>();
             foreach (DataModel.SlipDataClass slip in slips)
             {
-                UpdateSlip(slip);
+                DataModel.SlipDataClass validSlip = UpdateSlip(slip);
+                if(validSlip != null)
+                {
+                    toReturn.Add(validSlip);
+                }
             }
             return toReturn;
         }
@@ -771,20 +776,17 @@ namespace lorneDex.TimeslipsAPI
                 {
                     DataModel.SlipDataClass slip = CommonGetSlip();
 
-                    // The scan stops at the first billed slip, so any unbilled slips after it in
-                    // physical order are not returned. This relies on billed slips coming after
-                    // the unbilled ones within the window.
-                    if (slip.WasBilled())
+                    // A billed slip is skipped and the scan goes on to the end of the window, as in
+                    // GetChangedSlips2017.
+                    if (!slip.WasBilled())
                     {
-                        return slips; // no need to look at rest of records
+                        int slipEndDate = int.Parse(slip.EndDate);
+                        if (slipEndDate >= startDateInt)
+                            slips.Add(slip);
                     }
 
-                    int slipEndDate = int.Parse(slip.EndDate);
-                    if (slipEndDate >= startDateInt)
-                        slips.Add(slip);
-
                     status = Next();
-                } while (status != TSAPIConst.cStatusEOF);
+                } while (status != TSAPIConst.cStatusEOF && status != TSAPIConst.cStatusError);
             }
 
             return slips;
@@ -836,8 +838,8 @@ namespace lorneDex.TimeslipsAPI
                     int editCount = Convert.ToInt32(GetFieldAsString(TSAPIConst.cFldAllEditCount, 1));
                     bool billed = GetFieldAsBoolean(TSAPIConst.cFldTransTblBilled);
 
-                    // Unlike GetSlips2017, a billed record is skipped here and the scan continues
-                    // to the end of the window.
+                    // A billed record is skipped here and the scan continues to the end of the
+                    // window.
                     if (!billed)
                     {
                         allUnbilled.Add(recId); // gather list of all unbilled slips

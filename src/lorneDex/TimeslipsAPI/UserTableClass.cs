@@ -58,10 +58,14 @@ namespace lorneDex.TimeslipsAPI
 
         /// <summary>
         /// The id is narrowed to int, so a value above int.MaxValue throws an overflow exception.
+        /// Returns null when there is no record with this id.
         /// </summary>
         public UserDataClass GetUserById(long recordId)
         {
-            this.GotoRecordID(Convert.ToInt32(recordId), TSAPIConst.cTBLdLoad);
+            if (!this.GotoRecordID(Convert.ToInt32(recordId), TSAPIConst.cTBLdLoad))
+            {
+                return null;
+            }
             return this.CommonGetUser();
         }
 
@@ -241,8 +245,11 @@ namespace lorneDex.TimeslipsAPI
             List<UserDataClass> savedUsers = new List<UserDataClass>();
             foreach (var user in users)
             {
-                // The saved results are not collected, so the returned list is always empty.
-                this.UpdateUser(user);
+                var savedUser = this.UpdateUser(user);
+                if (savedUser != null)
+                {
+                    savedUsers.Add(savedUser);
+                }
             }
             return savedUsers;
         }
