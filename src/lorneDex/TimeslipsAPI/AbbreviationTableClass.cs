@@ -78,7 +78,7 @@ namespace lorneDex.TimeslipsAPI
                         count += 1;
                         var oAbbreviation = CommonGetAbbreviation(richTextBox);
                         tmpAl.Add(oAbbreviation);
-                    } while (Next(1) != 0);
+                    } while (Next(1) > 0);
 
                     richTextBox.Dispose();
                     richTextBox = null;

@@ -131,7 +131,7 @@ namespace lorneDex.TimeslipsAPI {
             SetNameTypeIndexAndOpenRange((Byte)3); // time
             int numTimeRecords = GetNumRecords();
             BeforeFirst();
-            while (Next(1) != 0) {
+            while (Next(1) > 0) {
                 ActivityDataClass activity = CommonGetActivity(richTextBox);
                 activities.Add(activity);
             }
@@ -142,7 +142,7 @@ namespace lorneDex.TimeslipsAPI {
             // GetNumRecords reports.
             numRecords = numTimeRecords + GetNumRecords();
             BeforeFirst();
-            while (Next(1) != 0) {
+            while (Next(1) > 0) {
                 ActivityDataClass activity = CommonGetActivity(richTextBox);
                 activities.Add(activity);
             }

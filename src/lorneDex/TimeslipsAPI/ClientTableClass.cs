@@ -97,7 +97,7 @@ namespace lorneDex.TimeslipsAPI {
             SetNameTypeIndexAndOpenRange((Byte)1);//Client
             numRecords = GetNumRecords();
             BeforeFirst();
-            while (Next(1) != 0) {
+            while (Next(1) > 0) {
                 ClientDataClass client = CommonGetClient();
                 if (IncludeClient(client.NN1, client.NN2)) {
                     clients.Add(client);
@@ -114,7 +114,7 @@ namespace lorneDex.TimeslipsAPI {
             // here.
             SetNameTypeIndexAndOpenRange((Byte)1, (byte)10);//Client Templates
             BeforeFirst();
-            for (int next = Next(1); next != 0; next = Next(1)) {
+            for (int next = Next(1); next > 0; next = Next(1)) {
                 int recordId = Convert.ToInt32(GetFieldAsString(TSAPIConst.cFldAllIDRecord, 1));
                 temps.Add(recordId);
             }
@@ -247,13 +247,13 @@ namespace lorneDex.TimeslipsAPI {
 
             table = new TSAPIDatabase.TSAPITable(database, TSAPIConst.cTblIDRateExc);
             if(table.GotoRecordID(Convert.ToInt32(client.RECID), 2)) {
-                // A DEFRATESRC or DEFRATELVL that is not a number from 0 to 255 is not written, so
-                // the stored one stays.
+                // A null DEFRATESRC or DEFRATELVL writes 0; one that is not a number from 0 to 255
+                // is not written, so the stored one stays.
                 byte rateSource, rateLevel;
-                if(byte.TryParse(client.DEFRATESRC, out rateSource)) {
+                if(byte.TryParse(client.DEFRATESRC ?? "0", out rateSource)) {
                     table.SetByteField(TSAPIConst.cFldRateExcDefRtSrc, rateSource);
                 }
-                if(byte.TryParse(client.DEFRATELVL, out rateLevel)) {
+                if(byte.TryParse(client.DEFRATELVL ?? "0", out rateLevel)) {
                     table.SetByteField(TSAPIConst.cFldRateExcDefRtLvl, rateLevel);
                 }
                 table.UnlockRecord();

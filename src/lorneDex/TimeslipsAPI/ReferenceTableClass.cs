@@ -137,7 +137,7 @@ namespace lorneDex.TimeslipsAPI
               }
             }
           }
-          while (Next(1) != 0);
+          while (Next(1) > 0);
         }
       }
       return references;

@@ -79,7 +79,7 @@ namespace lorneDex.TimeslipsAPI
             SetNameTypeIndexAndOpenRange(TSAPIConst.cNameTypeUser);
             this.numRecords = this.GetNumRecords();
             this.BeforeFirst();
-            while (this.Next(TSAPIConst.cTBLdLoad) != 0)
+            while (this.Next(TSAPIConst.cTBLdLoad) > 0)
             {
                 UserDataClass userClass = this.CommonGetUser();
                 users.Add(userClass);
