@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace Stubs
@@ -40,15 +41,23 @@ namespace Stubs
             return user;
         }
 
-        private static JObject Public(JObject user)
+        /// <summary>
+        /// The e-mail is shown only in the edit context, as the portal does.
+        /// </summary>
+        private static JObject Public(JObject user, bool edit)
         {
-            return new JObject
+            var result = new JObject
             {
                 ["id"] = user["id"],
                 ["name"] = user["name"],
                 ["first_name"] = user["first_name"],
                 ["last_name"] = user["last_name"]
             };
+            if (edit)
+            {
+                result["email"] = user["email"];
+            }
+            return result;
         }
 
         /// <summary>
@@ -73,7 +82,8 @@ namespace Stubs
 
             if (method == "POST" && path == "wp-json/jwt-auth/v1/token")
             {
-                Token(context, request.QueryString["username"], request.QueryString["password"]);
+                var form = System.Web.HttpUtility.ParseQueryString(Encoding.UTF8.GetString(ReadBody(request)));
+                Token(context, form["username"], form["password"]);
                 return;
             }
 
@@ -89,7 +99,8 @@ namespace Stubs
                 string search = request.QueryString["search"] ?? "";
                 var found = Users.Where(x => new[] { "email", "username", "name" }
                     .Any(field => ((string)x[field]).IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0));
-                ReplyJson(context, 200, new JArray(found.Select(Public)));
+                bool edit = request.QueryString["context"] == "edit";
+                ReplyJson(context, 200, new JArray(found.Select(x => Public(x, edit))));
             }
             else if (method == "POST" && path == "wp-json/wp/v2/users/register")
             {
@@ -160,7 +171,7 @@ namespace Stubs
             {
                 user["last_name"] = body["last_name"];
             }
-            ReplyJson(context, 200, Public(user));
+            ReplyJson(context, 200, Public(user, true));
         }
     }
 }

@@ -59,5 +59,30 @@ namespace lorneDex.Tests
             NetworkException e = Assert.Throws<NetworkException>(() => WordPressClient.Instance.RegisterUser(email, "secret", "Grace", "Hopper"));
             Assert.Contains("Sorry, the email address " + email + " is already registered.", e.Message);
         }
+
+        [Fact]
+        public void TheTokenRequestKeepsTheCredentialsOutOfTheURL()
+        {
+            Assert.NotNull(WordPressClient.Instance.GetToken());
+            Assert.DoesNotContain(portal.Requests.ToList(), r => r.Contains(ShopPortalStandIn.ServicePassword));
+        }
+
+        [Fact]
+        public void AnEmailWithAPlusSignIsFound()
+        {
+            string email = NewEmail().Replace("@", "+tag@");
+            Assert.True(WordPressClient.Instance.RegisterUser(email, "secret", "Ada", "Lovelace"));
+            Assert.True(WordPressClient.Instance.UserExists(email));
+        }
+
+        [Fact]
+        public void RegisteringAnEmailInsideAnotherLeavesTheOtherUsersNames()
+        {
+            string email = NewEmail();
+            Assert.True(WordPressClient.Instance.RegisterUser("jo" + email, "secret", "Jo", "March"));
+            Assert.True(WordPressClient.Instance.RegisterUser(email, "secret", "Amy", "March"));
+            Assert.Equal("Jo", (string)portal.Users.Single(x => (string)x["email"] == "jo" + email)["first_name"]);
+            Assert.Equal("Amy", (string)portal.Users.Single(x => (string)x["email"] == email)["first_name"]);
+        }
     }
 }

@@ -75,9 +75,11 @@ namespace lorneDex.Online.Networking
 
         public string GetToken()
         {
-            // Credentials travel in the query string, not the body.
-            var resource = "wp-json/jwt-auth/v1/token?username=YOUR_SERVICE_USERNAME&password=YOUR_SERVICE_PASSWORD";
+            // Credentials travel in the form body, not the query string.
+            var resource = "wp-json/jwt-auth/v1/token";
             var request = createRequest(resource, Method.POST);
+            request.AddParameter("username", "YOUR_SERVICE_USERNAME");
+            request.AddParameter("password", "YOUR_SERVICE_PASSWORD");
 
             int triesCount = 0;
             bool operationSuccessful = false;
@@ -135,9 +137,9 @@ namespace lorneDex.Online.Networking
             if (token == null)
                 return -2;
 
-            // The search is a text match, so the first result is not guaranteed to be the user
-            // with exactly this e-mail.
-            var resource = "wp-json/wp/v2/users?search=" + Uri.EscapeUriString(email);
+            // The search is a text match, so the results are checked for exactly this e-mail, which
+            // only the edit context returns.
+            var resource = "wp-json/wp/v2/users?context=edit&search=" + Uri.EscapeDataString(email);
             var request = createRequest(resource, Method.GET);
 
             int triesCount = 0;
@@ -166,11 +168,12 @@ namespace lorneDex.Online.Networking
                 }
                 else
                 {
-                    // When the list is empty, operationSuccessful is already true, so the loop
-                    // ends and -1 is returned with no further try.
-                    if (response.Data.Count > 0)
+                    // When no result has this e-mail, operationSuccessful is already true, so the
+                    // loop ends and -1 is returned with no further try.
+                    var user = response.Data.FirstOrDefault(x => string.Equals(x.email, email, StringComparison.OrdinalIgnoreCase));
+                    if (user != null)
                     {
-                        return response.Data.First().id;
+                        return user.id;
                     }
                     else
                     {
@@ -320,6 +323,7 @@ namespace lorneDex.Online.Networking
     {
         public int id { get; set; }
         public string name { get; set; }
+        public string email { get; set; }
         public string first_name { get; set; }
         public string last_name { get; set; }
     }
