@@ -106,9 +106,10 @@ namespace lorneDex.DataSync
                             if (ScanPort(deviceSettings.GetJustAddress(deviceInc), deviceSettings.GetPort(deviceInc)))
                             {
                                 Application.DoEvents();
-                                DoSync(deviceSettings.GetDevice(deviceInc).IPAddress, deviceSettings.GetDevice(deviceInc).name);
+                                bool synced = DoSync(deviceSettings.GetDevice(deviceInc).IPAddress, deviceSettings.GetDevice(deviceInc).name);
                                 Application.DoEvents();
-                                deviceSettings.Synced(deviceInc);
+                                if (synced)
+                                    deviceSettings.Synced(deviceInc);
                                 Application.DoEvents();
                             }
                             // The attempt time is recorded whether or not the phone answered.
@@ -331,6 +332,7 @@ namespace lorneDex.DataSync
                         // compressionEnabled starts false and is never set true here, so the .gz
                         // path is not taken.
                         compressionEnabled = false;
+                        throw;
                     }
                 }
                
@@ -405,6 +407,7 @@ namespace lorneDex.DataSync
             }
             catch
             {
+                syncStatus.Invoke("Data sync failed.", true, false);
                 Application.DoEvents();
             }
             finally
@@ -440,6 +443,7 @@ namespace lorneDex.DataSync
             }
             catch
             {
+                tcpClient.Close();
                 return false;
             }
 
