@@ -253,8 +253,7 @@ namespace lorneDex.TimeslipsAPI
 
             BeforeFirst();
 
-            int status;
-            while ((status = Next()) != TSAPIConst.cStatusEOF && status != TSAPIConst.cStatusError)
+            while (Next() > TSAPIConst.cStatusEOF)
             {
                 DataModel.SlipDataClass slip = CommonGetSlip();
 
